@@ -1,0 +1,11 @@
+namespace SOLRITRA.Integration.BLL
+{
+  using SOLRITRA.Integration.Interfaces;
+
+  /// <summary>
+  /// Holds the same fields as Receipt; the type only tells the customer copy apart.
+  /// </summary>
+  public class CustomerReceipt : Receipt, ICustomerReceipt
+  {
+  }
+}

@@ -1,0 +1,15 @@
+namespace SOLRITRA.Integration.BLL
+{
+  using System;
+
+  /// <summary>
+  /// Derives from SolritraApiException, so a handler for the base type also catches this.
+  /// </summary>
+  [Serializable]
+  public class SolritraApiNotFountException : SolritraApiException
+  {
+    public SolritraApiNotFountException(string message) : base (message)
+    {
+    }
+  }
+}
