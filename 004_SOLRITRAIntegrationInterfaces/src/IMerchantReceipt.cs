@@ -1,0 +1,9 @@
+namespace SOLRITRA.Integration.Interfaces
+{
+  /// <summary>
+  /// The merchant copy of a receipt.
+  /// </summary>
+  public interface IMerchantReceipt : IReceipt
+  {
+  }
+}

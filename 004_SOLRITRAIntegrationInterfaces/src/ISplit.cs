@@ -1,0 +1,9 @@
+namespace SOLRITRA.Integration.Interfaces
+{
+  /// <summary>
+  /// Split-bill outcome attached to a transaction.
+  /// </summary>
+  public interface ISplit
+  {
+  }
+}

@@ -1,0 +1,9 @@
+namespace SOLRITRA.Integration.Interfaces
+{
+  /// <summary>
+  /// A terminal.
+  /// </summary>
+  public interface ITerminal
+  {
+  }
+}

@@ -1,0 +1,9 @@
+namespace SOLRITRA.Integration.Interfaces
+{
+  /// <summary>
+  /// Links of the terminals list.
+  /// </summary>
+  public interface ITerminalsListLinks
+  {
+  }
+}

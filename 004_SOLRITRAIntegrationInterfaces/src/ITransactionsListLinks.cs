@@ -1,0 +1,9 @@
+namespace SOLRITRA.Integration.Interfaces
+{
+  /// <summary>
+  /// Links of a transactions list.
+  /// </summary>
+  public interface ITransactionsListLinks
+  {
+  }
+}

@@ -1,0 +1,9 @@
+namespace SOLRITRA.Integration.Interfaces
+{
+  /// <summary>
+  /// Sign-in input.
+  /// </summary>
+  public interface IUserCredentials
+  {
+  }
+}
