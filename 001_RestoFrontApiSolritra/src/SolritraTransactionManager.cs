@@ -142,9 +142,6 @@ namespace Resto.Front.Api.Solritra
 			{
 				viewManager?.ChangeProgressBarMessage("Checking transaction status is time-out, forcibly cancelling transaction was started");
 				await _transactionService.CancelAsync(transactionId, terminalId);
-				// Thrown inside the try, so the general catch below rethrows it as
-				// TransactionCancellingFailedException, even when cancelling succeeded.
-				throw new TransactionCancelledTimeoutException("Transaction was forcibly cancelled! Timed out trying to connect to SOLRITRA service.");
 			}
 			catch (SolritraApiException)
 			{
@@ -155,6 +152,8 @@ namespace Resto.Front.Api.Solritra
 			{
 				throw new TransactionCancellingFailedException("An error has occured while forcibly cancelling transaction", cancelException);
 			}
+			// Thrown after the try, so a forced cancel that succeeded reaches the caller as a timeout.
+			throw new TransactionCancelledTimeoutException("Transaction was forcibly cancelled! Timed out trying to connect to SOLRITRA service.");
 		}
 
 		private string GetStageDescription(IRetrievedTransaction transaction)

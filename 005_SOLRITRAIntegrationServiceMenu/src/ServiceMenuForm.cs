@@ -1,6 +1,7 @@
 using SOLRITRA.Integration.BLL;
 using SOLRITRA.Integration.Interfaces;
 using System;
+using System.Threading;
 using System.Windows.Forms;
 
 namespace SOLRITRA.Integration.ServiceMenu
@@ -34,11 +35,14 @@ namespace SOLRITRA.Integration.ServiceMenu
             AutoSizeMode = AutoSizeMode.GrowAndShrink;
             FormBorderStyle = FormBorderStyle.FixedDialog;
             StartPosition = FormStartPosition.CenterScreen;
+            Load += (sender, e) => SynchronizationContext.SetSynchronizationContext(new DialogSynchronizationContext(this));
 
             var save = new Button { Name = "save", Text = "Save", AutoSize = true };
             save.Click += SaveSecret;
             var signIn = new Button { Name = "signIn", Text = "Sign in", AutoSize = true };
             signIn.Click += SignIn;
+            var close = new Button { Name = "close", Text = "Close", AutoSize = true, DialogResult = DialogResult.Cancel };
+            CancelButton = close;
 
             var layout = new TableLayoutPanel { ColumnCount = 2, AutoSize = true, Padding = new Padding(10) };
             layout.Controls.Add(new Label { Text = "Client ID", AutoSize = true });
@@ -57,6 +61,8 @@ namespace SOLRITRA.Integration.ServiceMenu
             layout.SetColumnSpan(_currentUser, 2);
             layout.Controls.Add(_status);
             layout.SetColumnSpan(_status, 2);
+            layout.Controls.Add(new Label());
+            layout.Controls.Add(close);
             Controls.Add(layout);
 
             var secret = _dataStorageService.GetApplicationSecret();

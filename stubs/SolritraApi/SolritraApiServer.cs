@@ -50,7 +50,7 @@ namespace SolritraApi
 
         public SolritraApiServer()
         {
-            var file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "terminals.json");
+            var file = Path.Combine(Path.GetDirectoryName(new Uri(typeof(SolritraApiServer).Assembly.CodeBase).LocalPath), "terminals.json");
             _terminals = JArray.Parse(File.ReadAllText(file)).Cast<JObject>().ToList();
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading.Tasks;
 using Resto.Front.Api.Solritra;
 using Resto.Front.Api.Solritra.Properties;
 using SOLRITRA.Integration.BLL;
@@ -16,7 +17,7 @@ namespace Solritra.Tests
     /// </summary>
     public class ApiFixture : IDisposable
     {
-        public const string User = "cashier", Password = "cashier-pass", ClientId = "pos-client", ClientSecret = "pos-secret";
+        public const string UserName = "cashier", Password = "cashier-pass", ClientId = "pos-client", ClientSecret = "pos-secret";
 
         public SolritraApiServer Api { get; } = new SolritraApiServer();
 
@@ -27,7 +28,7 @@ namespace Solritra.Tests
             Api.Prefix = $"http://localhost:{((IPEndPoint)probe.LocalEndpoint).Port}/";
             probe.Stop();
             Api.Clients[ClientId] = ClientSecret;
-            Api.Users[User] = Password;
+            Api.Users[UserName] = Password;
             Api.Start();
 
             Settings.Default["Host"] = Api.Prefix;
@@ -43,8 +44,12 @@ namespace Solritra.Tests
         public DateTime SignIn(string clientId = ClientId)
         {
             Get<IDataStorageService>().SaveApplicationSecret(new AppSecret { ClientId = clientId, ClientSecret = ClientSecret });
-            return Get<IAuthorizationService>().Authorize(User, Password).GetAwaiter().GetResult();
+            return Run(() => Get<IAuthorizationService>().Authorize(UserName, Password));
         }
+
+        public static T Run<T>(Func<Task<T>> call) => call().GetAwaiter().GetResult();
+
+        public static void Run(Func<Task> call) => call().GetAwaiter().GetResult();
 
         public static Guid TerminalId(int number) => Guid.Parse($"0b6a7c2e-1f0e-4c55-9a51-3f7d1e2a9c0{number}");
 

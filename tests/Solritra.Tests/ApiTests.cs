@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Net.Http;
-using System.Threading.Tasks;
 using SOLRITRA.Integration.BLL;
 using SOLRITRA.Integration.Interfaces;
 using Xunit;
@@ -20,10 +19,6 @@ namespace Solritra.Tests
             _fixture.SignIn();
         }
 
-        private static T Run<T>(Func<Task<T>> call) => call().GetAwaiter().GetResult();
-
-        private static void Run(Func<Task> call) => call().GetAwaiter().GetResult();
-
         [Fact]
         public void SignInStoresTheUserAndGivesTheExpiry()
         {
@@ -31,8 +26,8 @@ namespace Solritra.Tests
             var expiry = _fixture.SignIn();
 
             Assert.InRange(expiry, DateTime.Now.AddSeconds(3590), DateTime.Now.AddSeconds(3600));
-            Assert.Equal(User, Get<IDataStorageService>().GetCurrentUsername());
-            Assert.Throws<HttpRequestException>(() => Run(() => Get<IAuthorizationService>().Authorize(User, "wrong")));
+            Assert.Equal(UserName, Get<IDataStorageService>().GetCurrentUsername());
+            Assert.Throws<HttpRequestException>(() => Run(() => Get<IAuthorizationService>().Authorize(UserName, "wrong")));
             Assert.Equal("Authorize error: ClientID not specified!",
                 Assert.Throws<InvalidOperationException>(() => _fixture.SignIn("")).Message);
         }

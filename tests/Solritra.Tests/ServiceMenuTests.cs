@@ -1,23 +1,30 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using Resto.Front.Api.Solritra;
+using FrontHost;
+using Resto.Front.Api;
 using SOLRITRA.Integration.Interfaces;
-using SOLRITRA.Integration.ServiceMenu;
 using Xunit;
+using static Solritra.Tests.ApiFixture;
 
 namespace Solritra.Tests
 {
+    [Collection("api")]
     public class ServiceMenuTests
     {
+        public ServiceMenuTests(ApiFixture fixture)
+        {
+        }
+
         /// <summary>
-        /// Runs show, which opens the service menu and waits for it; meanwhile another task finds the
-        /// dialog, fills each named text box, clicks the button, waits for the status line to settle,
-        /// and closes the dialog. Returns the status line.
+        /// Runs the Service Menu button, which waits for the dialog; meanwhile another task finds the
+        /// dialog, fills each named field, clicks the button, waits for the sign-in to end, and closes
+        /// the dialog. Returns the status line.
         /// </summary>
-        internal static string Drive(Action show, string button, params (string name, string text)[] fields)
+        private static string Drive(string button, params (string name, string text)[] fields)
         {
             var driver = Task.Run(() =>
             {
@@ -45,23 +52,28 @@ namespace Solritra.Tests
                 form.Invoke((Action)form.Close);
                 return status;
             });
-            show();
+            using (var host = new PluginHost(new Front(new StringReader(""), new StringWriter())))
+            {
+                host.Execute("service");
+            }
             return driver.Result;
         }
 
         [Fact]
-        public void SavesTheClientIdAndSecretTypedIn()
+        public void SavesTheClientCredentialsSignsInAndShowsErrors()
         {
-            var storage = SolritraServiceConfiguration.GetService<IDataStorageService>();
-            using (var menu = new ServiceMenuViewManager())
-            {
-                var status = Drive(() => menu.ShowServiceMenu(storage, SolritraServiceConfiguration.GetService<IAuthorizationService>(),
-                    SolritraServiceConfiguration.GetService<ISolritraLogger>()), "save", ("clientId", "typed-id"), ("clientSecret", "typed-secret"));
+            var storage = Get<IDataStorageService>();
+            Assert.Equal("Client ID and client secret saved", Drive("save", ("clientId", ""), ("clientSecret", ClientSecret)));
+            Assert.Equal("Authorize error: ClientID not specified!", Drive("signIn", ("username", UserName), ("password", Password)));
 
-                Assert.Equal("Client ID and client secret saved", status);
-            }
-            Assert.Equal("typed-id", storage.GetApplicationSecret().ClientId);
-            Assert.Equal("typed-secret", storage.GetApplicationSecret().ClientSecret);
+            Drive("save", ("clientId", ClientId), ("clientSecret", ClientSecret));
+            Assert.Equal(ClientId, storage.GetApplicationSecret().ClientId);
+            Assert.Equal(ClientSecret, storage.GetApplicationSecret().ClientSecret);
+
+            Assert.Contains("401", Drive("signIn", ("username", UserName), ("password", "wrong")));
+            var status = Drive("signIn", ("username", UserName), ("password", Password));
+            Assert.Equal($"Signed in, token expires: {storage.GetTokenDateExpire()}", status);
+            Assert.Equal(UserName, storage.GetCurrentUsername());
         }
     }
 }
