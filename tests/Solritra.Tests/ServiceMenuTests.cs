@@ -21,18 +21,15 @@ namespace Solritra.Tests
 
         /// <summary>
         /// Runs the Service Menu button, which waits for the dialog; meanwhile another task finds the
-        /// dialog, fills each named field, clicks the button, waits for the sign-in to end, and closes
+        /// dialog, fills each named field, clicks the button, waits for the sign-in to end (30 s at most), and closes
         /// the dialog. Returns the status line.
         /// </summary>
         private static string Drive(string button, params (string name, string text)[] fields)
         {
             var driver = Task.Run(() =>
             {
-                Form form;
-                while ((form = Application.OpenForms.OfType<Form>().FirstOrDefault(f => f.Name == "ServiceMenu" && f.IsHandleCreated)) == null)
-                {
-                    Thread.Sleep(50);
-                }
+                Form form = null;
+                SpinWait.SpinUntil(() => (form = Application.OpenForms.OfType<Form>().FirstOrDefault(f => f.Name == "ServiceMenu" && f.IsHandleCreated)) != null, 30000);
 
                 Control Find(string name) => form.Controls.Find(name, true).Single();
                 form.Invoke((Action)(() =>
@@ -44,11 +41,8 @@ namespace Solritra.Tests
                     ((Button)Find(button)).PerformClick();
                 }));
 
-                string status;
-                while ((status = (string)form.Invoke((Func<string>)(() => Find("status").Text))) == "Signing in...")
-                {
-                    Thread.Sleep(50);
-                }
+                string status = null;
+                SpinWait.SpinUntil(() => (status = (string)form.Invoke((Func<string>)(() => Find("status").Text))) != "Signing in...", 30000);
                 form.Invoke((Action)form.Close);
                 return status;
             });
