@@ -327,7 +327,6 @@ namespace SolritraApi
                 if (transaction.Status == "Successful")
                 {
                     transaction.Gratuity = transaction.Type == "Payment" ? (int)terminal["tip"] : 0;
-                    transaction.Final = transaction.Amount + transaction.Gratuity + (transaction.Cashback ?? 0);
                 }
             }
         }

@@ -34,7 +34,10 @@ namespace SolritraApi
 
         public int? Gratuity { get; set; }
 
-        public int? Final { get; set; }
+        /// <summary>
+        /// Amount, tip and cashback of a successful transaction; none otherwise.
+        /// </summary>
+        public int? Final => Gratuity + Amount + (Cashback ?? 0);
 
         public DateTime DateTime { get; set; }
 
