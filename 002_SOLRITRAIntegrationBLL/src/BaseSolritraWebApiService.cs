@@ -144,9 +144,9 @@ namespace SOLRITRA.Integration.BLL
             //Find the code
             var code = HttpUtility.ParseQueryString(theFinalPass.Query).Get("code");
 
-            // Client credentials are sent both as Basic authorization and in the query string.
+            // The client secret is sent only as Basic authorization; the query string names the client.
             IHttpResponse token = await HttpBuilder
-                .Create($@"{_apiAuthHost}oauth2/token?grant_type=authorization_code&scope=solritra/pos:read+solritra/pos:write&code={code}&redirect_uri={_redirectUri}&client_id={secret.ClientId}&client_secret={secret.ClientSecret}", handler)
+                .Create($@"{_apiAuthHost}oauth2/token?grant_type=authorization_code&scope=solritra/pos:read+solritra/pos:write&code={code}&redirect_uri={_redirectUri}&client_id={secret.ClientId}", handler)
                 .SetBasicAuthorization(secret.ClientId, secret.ClientSecret)
                 .SetMethod(HttpRequestMethod.POST)
                 .SetMediaType("application/x-www-form-urlencoded")

@@ -139,7 +139,7 @@ namespace SOLRITRA.Integration.BLL
             var formatter = new BinaryFormatter();
             // The machine store is shared by all users of the machine for this assembly and
             // domain, so a file written by one user is read by all.
-            var userStore = IsolatedStorageFile.GetMachineStoreForDomain();
+            using (var userStore = IsolatedStorageFile.GetMachineStoreForDomain())
             // FileMode.Create truncates the file, so each save replaces the whole earlier value.
             using (var stream = new IsolatedStorageFileStream(filename
                  , FileMode.Create

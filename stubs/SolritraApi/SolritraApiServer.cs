@@ -272,6 +272,13 @@ namespace SolritraApi
 
         private void IssueToken(HttpListenerRequest request, HttpListenerResponse response)
         {
+            // A client secret never stands in the request URI (RFC 6749, 2.3.1).
+            if (request.QueryString["client_secret"] != null)
+            {
+                Answer(response, 400, "invalid_request");
+                return;
+            }
+
             var authorization = request.Headers["Authorization"] ?? "";
             var credentials = authorization.StartsWith("Basic ")
                 ? Encoding.GetEncoding("ISO-8859-1").GetString(Convert.FromBase64String(authorization.Substring(6))).Split(new[] { ':' }, 2)
