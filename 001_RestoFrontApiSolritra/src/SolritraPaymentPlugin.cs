@@ -63,7 +63,7 @@ namespace Resto.Front.Api.Solritra
             AddButton("SOLRITRA: Service Menu", ShowServiceMenu);
             AddButton("SOLRITRA: Select Terminal", ShowTerminalChooser);
 
-            PluginContext.Notifications.SubscribeOnCafeSessionClosing(InitiateReportOnTerminal);
+            subscriptions.Add(PluginContext.Notifications.SubscribeOnCafeSessionClosing(InitiateReportOnTerminal));
         }
 
         /// <summary>
@@ -83,7 +83,7 @@ namespace Resto.Front.Api.Solritra
 
         public void Dispose()
         {
-            // Disposes the registration, the buttons and the processor together.
+            // Disposes the registration, the buttons, the shift-closing subscription and the processor together.
             subscriptions?.Dispose();
             PluginContext.Log.Info("Plugin disposed");
         }

@@ -375,7 +375,8 @@ namespace Resto.Front.Api.Solritra
 			var paymentItem = operations.AddDonation(cred, order, donation, type, paymentAdditionalData, false, donationAmount);
 			PluginContext.Log.Info($"Donnation added, sum: {donationAmount}, payment type name - {paymentItem.Type.Name}");
 
-			if (order.Donations.Contains(paymentItem))
+			// The order handed in is the snapshot from before the donation, so the current one is read.
+			if (!operations.GetOrderById(order.Id).Donations.Contains(paymentItem))
 			{
 				PluginContext.Log.Error("Unable to apply donation to order! Order donations is empty!");
 				throw new PaymentActionFailedException("Unable to apply donation to order! Order donations is empty!");

@@ -56,6 +56,8 @@ namespace Resto.Front.Api
 
         ICredentials AuthenticateByPin(string pin);
 
+        IOrder GetOrderById(Guid orderId);
+
         IPaymentItem AddDonation(ICredentials credentials, IOrder order, IDonationType donationType, IPaymentType paymentType,
             IPaymentItemAdditionalData additionalData, bool processed, decimal sum);
     }

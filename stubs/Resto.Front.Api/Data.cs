@@ -29,6 +29,8 @@ namespace Resto.Front.Api.Data.Orders
 {
     public interface IOrder
     {
+        Guid Id { get; }
+
         int Number { get; }
 
         decimal FullSum { get; }

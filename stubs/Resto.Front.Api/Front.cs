@@ -78,6 +78,8 @@ namespace Resto.Front.Api
             return user;
         }
 
+        public IOrder GetOrderById(Guid orderId) => Orders[orderId];
+
         public IPaymentItem AddDonation(ICredentials credentials, IOrder order, IDonationType donationType, IPaymentType paymentType,
             IPaymentItemAdditionalData additionalData, bool processed, decimal sum)
         {

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
+using System.Threading.Tasks;
 using FrontHost;
 using Resto.Front.Api;
 using Resto.Front.Api.Exceptions;
@@ -141,6 +143,35 @@ namespace Solritra.Tests
             StorageTests.ClearStorage();
             Get<IDataStorageService>().SaveApplicationSecret(new AppSecret { ClientId = ClientId, ClientSecret = ClientSecret });
             Assert.Equal("Creating transaction request failed because of authentication error. Please logout then login and try again", PayFailure(1));
+        }
+
+        /// <summary>
+        /// The SOLRITRA service, with every poll of a transaction lost.
+        /// </summary>
+        private class PollsLost : ITransactionService
+        {
+            private readonly ITransactionService _service = Get<ITransactionService>();
+
+            public Task<IRetrievedTransaction> CreateAsync(ICreatingTransaction transaction, Guid terminalId) => _service.CreateAsync(transaction, terminalId);
+
+            public Task<ITransactionsList> GetAsync(Guid terminalId) => _service.GetAsync(terminalId);
+
+            public Task<IRetrievedTransaction> GetAsync(Guid transactionId, Guid terminalId) => throw new HttpRequestException("Connection lost");
+
+            public Task CancelAsync(Guid transactionId, Guid terminalId) => _service.CancelAsync(transactionId, terminalId);
+
+            public Task<IRetrievedTicket> GetReceiptAsync(Guid transactionId, Guid terminalId) => _service.GetReceiptAsync(transactionId, terminalId);
+        }
+
+        [Fact]
+        public void StalledPaymentIsForciblyCancelledAndReportedAsATimeout()
+        {
+            var manager = new SolritraTransactionManager(new PollsLost());
+            var payment = new CreatingTransaction { Amount = 100, Currency = "GBP", Type = TransactionType.Payment };
+
+            Assert.Equal("Transaction was forcibly cancelled! Timed out trying to connect to SOLRITRA service.",
+                Assert.Throws<TransactionCancelledTimeoutException>(() => Run(() => manager.CreateAsync(payment, TerminalId(1)))).Message);
+            Assert.Equal("Cancelled", _fixture.Api.Transactions.Last().Status);
         }
 
         [Fact]
