@@ -29,7 +29,7 @@ namespace Solritra.Integration.Infrastructure
             if (handler == null)
                 _httpClient = new HttpClient();
             else
-                _httpClient = new HttpClient(handler);
+                _httpClient = new HttpClient(handler, disposeHandler: false);
 
             _httpClient.Timeout = TimeSpan.FromSeconds(30);
         }
@@ -144,7 +144,11 @@ namespace Solritra.Integration.Infrastructure
                     throw new InvalidOperationException("Unknown http method!");
             }
 
-            return await GetResult(response);
+            using (_httpClient)
+            using (response)
+            {
+                return await GetResult(response);
+            }
         }
 
         private void AddFormContent(string name, HttpContent content, string fileName = null)
