@@ -1,3 +1,4 @@
+using System;
 using System.Threading;
 using System.Windows.Forms;
 
@@ -19,7 +20,15 @@ namespace SOLRITRA.Integration.ServiceMenu
 
         public override void Post(SendOrPostCallback callback, object state)
         {
-            _dialog.BeginInvoke(callback, state);
+            try
+            {
+                _dialog.BeginInvoke(callback, state);
+            }
+            catch (InvalidOperationException)
+            {
+                // The dialog is closed: a sign-in still running goes on on the thread pool.
+                base.Post(callback, state);
+            }
         }
 
         public override void Send(SendOrPostCallback callback, object state)
