@@ -84,7 +84,7 @@ namespace Resto.Front.Api
             IPaymentItemAdditionalData additionalData, bool processed, decimal sum)
         {
             var donation = new PaymentItem { Type = paymentType, Sum = sum, AdditionalData = additionalData };
-            var id = ((Order)order).Id;
+            var id = order.Id;
             Orders[id] = Orders[id].WithDonation(donation);
             return donation;
         }
