@@ -19,7 +19,7 @@ namespace Resto.Front.Api.Solritra
 
             // Settings are rebuilt from the application settings on every resolve, so each
             // consumer gets a fresh copy.
-            _container.Bind<IApplicationSettings>().ToMethod(ctx => GetTerminalSettings());
+            _container.Bind<IApplicationSettings>().ToMethod(ctx => GetApplicationSettings());
             _container.Bind<IExternalPaymentProcessor>().To<SolritraPaymentProcessor>().InTransientScope();
 
             _container.Bind<ITransactionService>().To<TransactionService>().InTransientScope();
@@ -35,7 +35,7 @@ namespace Resto.Front.Api.Solritra
         /// </summary>
         public static T GetService<T>() where T : class => _container?.Get<T>();
 
-        private static IApplicationSettings GetTerminalSettings()
+        private static IApplicationSettings GetApplicationSettings()
         {
             return new ApplicationSettings()
             {

@@ -51,21 +51,21 @@ namespace Resto.Front.Api.Solritra
 				// the terminal.
 				throw new CreateTransactionFailedException("Your current payment may not be completed in the POS terminal. Complete the current payment and try again", ex);
 			}
-			catch (RefreshTokenIsInvalidException ex2)
+			catch (RefreshTokenIsInvalidException ex)
 			{
-				throw new CreateTransactionFailedException("Creating transaction request failed because of authentication error. Please logout then login and try again", ex2);
+				throw new CreateTransactionFailedException("Creating transaction request failed because of authentication error. Please logout then login and try again", ex);
 			}
-			catch (ClientIdNotSetException ex3)
+			catch (ClientIdNotSetException ex)
 			{
-				throw new CreateTransactionFailedException("Creating transaction request failed. Please, check the client identifier with service menu", ex3);
+				throw new CreateTransactionFailedException("Creating transaction request failed. Please, check the client identifier with service menu", ex);
 			}
-			catch (ClientSecretNotSetException ex4)
+			catch (ClientSecretNotSetException ex)
 			{
-				throw new CreateTransactionFailedException("Creating transaction request failed. Please, check the client secret with service menu", ex4);
+				throw new CreateTransactionFailedException("Creating transaction request failed. Please, check the client secret with service menu", ex);
 			}
-			catch (Exception ex5)
+			catch (Exception ex)
 			{
-				throw new CreateTransactionFailedException("An error has occured while creating transaction", ex5);
+				throw new CreateTransactionFailedException("An error has occured while creating transaction", ex);
 			}
 
 			viewManager?.ChangeProgressBarMessage(GetStageDescription(transaction));

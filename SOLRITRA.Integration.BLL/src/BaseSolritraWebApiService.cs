@@ -87,7 +87,7 @@ namespace SOLRITRA.Integration.BLL
         /// Call API security authorisation.
         /// </summary>
         /// <returns>The API token.</returns>
-        protected async Task<IAppToken> GetAccessTokenAsync(string username, string passsword)
+        protected async Task<IAppToken> GetAccessTokenAsync(string username, string password)
         {
             // A fresh random state value is sent on every sign-in attempt, but it is not compared
             // with any value the server sends back.
@@ -133,7 +133,7 @@ namespace SOLRITRA.Integration.BLL
                 .SetEnsureSuccessStatusCode()
                 .SetMethod(HttpRequestMethod.POST)
                 .SetFormField("username", username)
-                .SetFormField("password", passsword)
+                .SetFormField("password", password)
                 .SetFormField("_csrf", _csrf)
                 .SetFormField("signInSubmitButton", "Sign in")
                 .RequestAsync();
@@ -220,7 +220,7 @@ namespace SOLRITRA.Integration.BLL
                 switch (response.StatusCode)
                 {
                     case 404:
-                        throw new SolritraApiNotFountException("The requested resource did not exist");
+                        throw new SolritraApiNotFoundException("The requested resource did not exist");
                     case 409:
                         throw new SolritraApiConflictException("The request could not be processed because of conflict in the current state of the resource");
                     default:

@@ -139,12 +139,12 @@ namespace SOLRITRA.Integration.BLL
             var formatter = new BinaryFormatter();
             // The machine store is shared by all users of the machine for this assembly and
             // domain, so a file written by one user is read by all.
-            using (var userStore = IsolatedStorageFile.GetMachineStoreForDomain())
+            using (var machineStore = IsolatedStorageFile.GetMachineStoreForDomain())
             // FileMode.Create truncates the file, so each save replaces the whole earlier value.
             using (var stream = new IsolatedStorageFileStream(filename
                  , FileMode.Create
                  , FileAccess.Write
-                 , userStore))
+                 , machineStore))
             {
                 formatter.Serialize(stream, obj);
             }
@@ -156,9 +156,9 @@ namespace SOLRITRA.Integration.BLL
             // assembly; any other type in the file throws SerializationException instead of being
             // created.
             var formatter = new BinaryFormatter { Binder = new StoredTypeBinder(typeof(T)) };
-            using (var userStore = IsolatedStorageFile.GetMachineStoreForDomain())
+            using (var machineStore = IsolatedStorageFile.GetMachineStoreForDomain())
             {
-                using (var stream = new IsolatedStorageFileStream(filename, FileMode.Open, FileAccess.Read, userStore))
+                using (var stream = new IsolatedStorageFileStream(filename, FileMode.Open, FileAccess.Read, machineStore))
                 {
                     return (T)formatter.Deserialize(stream);
                 }

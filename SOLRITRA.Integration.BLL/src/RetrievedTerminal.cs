@@ -9,7 +9,7 @@ namespace SOLRITRA.Integration.BLL
   /// Terminal as returned by the API. Every interface-typed property starts with a concrete
   /// instance so Json.NET has an object to fill, since an interface cannot be constructed.
   /// </summary>
-  public class RetrievedTerminal : BaseSolritraEnttity, IRetrievedTerminal
+  public class RetrievedTerminal : BaseSolritraEntity, IRetrievedTerminal
   {
     /// <summary>
     /// Not read from JSON; derived from the self link. It is Guid.Empty when that href is null or

@@ -9,7 +9,7 @@ namespace SOLRITRA.Integration.BLL
   /// Transaction as returned by the API. The interface-typed defaults give Json.NET concrete
   /// objects to fill.
   /// </summary>
-  public class RetrievedTransaction : BaseSolritraEnttity, IRetrievedTransaction
+  public class RetrievedTransaction : BaseSolritraEntity, IRetrievedTransaction
   {
     /// <summary>
     /// Not read from JSON; parsed from the self link and Guid.Empty when that href is blank.

@@ -187,10 +187,10 @@ namespace Solritra.Integration.Infrastructure
 
         private void TryRemoveHeader(string headerName)
         {
-            var authHeader = _httpClient.DefaultRequestHeaders.FirstOrDefault(x => x.Key.ToUpper() == headerName.ToUpper());
+            var header = _httpClient.DefaultRequestHeaders.FirstOrDefault(x => x.Key.ToUpper() == headerName.ToUpper());
 
-            if (!string.IsNullOrWhiteSpace(authHeader.Key))
-                _httpClient.DefaultRequestHeaders.Remove(authHeader.Key);
+            if (!string.IsNullOrWhiteSpace(header.Key))
+                _httpClient.DefaultRequestHeaders.Remove(header.Key);
         }
 
         private async Task<IHttpResponse> GetResult(HttpResponseMessage response)

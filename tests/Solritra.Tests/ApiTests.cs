@@ -71,11 +71,11 @@ namespace Solritra.Tests
             var created = Run(() => service.CreateAsync(payment, TerminalId(5)));
 
             Assert.Throws<SolritraApiConflictException>(() => Run(() => service.CreateAsync(payment, TerminalId(5))));
-            Assert.Throws<SolritraApiNotFountException>(() => Run(() => service.GetReceiptAsync(created.Id, TerminalId(5))));
+            Assert.Throws<SolritraApiNotFoundException>(() => Run(() => service.GetReceiptAsync(created.Id, TerminalId(5))));
             Run(() => service.CancelAsync(created.Id, TerminalId(5)));
             Assert.Equal(TransactionStatus.Cancelled, Run(() => service.GetAsync(created.Id, TerminalId(5))).Status);
             Assert.Throws<SolritraApiConflictException>(() => Run(() => service.CancelAsync(created.Id, TerminalId(5))));
-            Assert.Throws<SolritraApiNotFountException>(() => Run(() => Get<ITerminalService>().GetAsync(Guid.NewGuid())));
+            Assert.Throws<SolritraApiNotFoundException>(() => Run(() => Get<ITerminalService>().GetAsync(Guid.NewGuid())));
         }
 
         [Fact]

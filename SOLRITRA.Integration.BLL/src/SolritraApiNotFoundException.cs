@@ -6,9 +6,9 @@ namespace SOLRITRA.Integration.BLL
   /// Derives from SolritraApiException, so a handler for the base type also catches this.
   /// </summary>
   [Serializable]
-  public class SolritraApiNotFountException : SolritraApiException
+  public class SolritraApiNotFoundException : SolritraApiException
   {
-    public SolritraApiNotFountException(string message) : base (message)
+    public SolritraApiNotFoundException(string message) : base (message)
     {
     }
   }

@@ -2,7 +2,7 @@ namespace SOLRITRA.Integration.BLL
 {
   using System;
 
-  public abstract class BaseSolritraEnttity
+  public abstract class BaseSolritraEntity
   {
     /// <summary>
     /// Takes the GUID from the last 36 characters of a link. For example,
