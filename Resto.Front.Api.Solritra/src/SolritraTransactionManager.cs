@@ -76,11 +76,10 @@ namespace Resto.Front.Api.Solritra
 			TransactionStage currentTransactionStage = transaction.Stage;
 			TransactionStep? currentStep = null;
 			// The loop ends when the current stage or step has lasted 120 seconds, or after five
-			// failed polls; the literals match POLLING_TIMEOUT and TRANSACTION_TRY_COUNT, so
-			// change both together.
-			while (stopwatch.ElapsedMilliseconds < 120000 && transactionStatusCheckCount < 5)
+			// failed polls.
+			while (stopwatch.ElapsedMilliseconds < POLLING_TIMEOUT && transactionStatusCheckCount < TRANSACTION_TRY_COUNT)
 			{
-				await Task.Delay(100);
+				await Task.Delay(TRANSACTION_POLLING_DELAY);
 				try
 				{
 					transaction = await _transactionService.GetAsync(transactionId, terminalId);
