@@ -175,8 +175,7 @@ namespace Resto.Front.Api.Solritra
                 return;
             }
 
-            int numChoice;
-            numChoice = viewManager.ShowChooserPopup("Choose current terminal", terminalSelection.Select(s => s.Name).ToArray(), 0);
+            int numChoice = viewManager.ShowChooserPopup("Choose current terminal", terminalSelection.Select(s => s.Name).ToArray(), 0);
 
             // A negative choice means the popup was cancelled and the current terminal is kept.
             if (numChoice > -1)

@@ -260,7 +260,7 @@ namespace Resto.Front.Api.Solritra
 			// Amounts go to the service in minor units: a sum of 12.34 becomes 1234.
 			// decimal.ToInt32 drops any fraction beyond two places and throws OverflowException
 			// outside the Int32 range.
-			var creatingTransaction = new CreatingTransaction
+			return new CreatingTransaction
 			{
 				Amount = decimal.ToInt32(sum * 100),			
 				Currency = _settings.Currency, 
@@ -272,7 +272,6 @@ namespace Resto.Front.Api.Solritra
 					UnitPrice = decimal.ToInt32(i.Price * 100)
 				})
 			};
-			return creatingTransaction;
 		}
 
 		private void PrintReceiptSlip(Guid transactionId, Guid terminalId, IReceiptPrinter receiptPrinter)
@@ -332,7 +331,7 @@ namespace Resto.Front.Api.Solritra
 			catch (Exception ex)
 			{
 				PluginContext.Operations.AddErrorMessage("An error has occured while processing receipt slip printing request", PaymentSystemKey);
-				PluginContext.Log.Error($"{"An error has occured while processing receipt slip printing request"} for transaction {transactionId} on terminal {terminalId}. Reason: {ex.Message}");
+				PluginContext.Log.Error($"An error has occured while processing receipt slip printing request for transaction {transactionId} on terminal {terminalId}. Reason: {ex.Message}");
 			}
 		}
 

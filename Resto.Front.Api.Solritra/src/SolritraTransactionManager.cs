@@ -118,12 +118,12 @@ namespace Resto.Front.Api.Solritra
 						return new TransactionDTO
 						{
 							Id = transaction.Id,
-							AmountGratuity = (transaction.AmountGratuity ?? 0),
+							AmountGratuity = transaction.AmountGratuity ?? 0,
 							TerminalId = transaction.TerminalId,
 							Amount = transaction.Amount,
-							AmountCashback = (transaction.AmountCashback ?? 0),
+							AmountCashback = transaction.AmountCashback ?? 0,
 							DateTime = transaction.DateTime ?? DateTime.MinValue,
-							FinalTransactionAmount = (transaction.FinalTransactionAmount ?? 0),
+							FinalTransactionAmount = transaction.FinalTransactionAmount ?? 0,
 							PaymentMethod = transaction.PaymentMethod,
 							Status = TransactionStatus.Successful,
 							TableName = transaction.TableName,
@@ -158,7 +158,7 @@ namespace Resto.Front.Api.Solritra
 		private string GetStageDescription(IRetrievedTransaction transaction)
 		{
 			// Amount is in minor units; 1250 displays as 12.5.
-			string result = $"SOLRITRA {transaction.Type}, Amount: {(decimal)transaction.Amount / 100m} {transaction.CurrencyCode}\r\n";
+			string result = $"SOLRITRA {transaction.Type}, Amount: {transaction.Amount / 100m} {transaction.CurrencyCode}\r\n";
 			switch (transaction.Stage)
 			{
 			case TransactionStage.Queued:
@@ -176,10 +176,9 @@ namespace Resto.Front.Api.Solritra
 
 		private string GetStatusDescription(TransactionStatus? status)
 		{
-			TransactionStatus? transactionStatus = status;
-			if (transactionStatus.HasValue)
+			if (status.HasValue)
 			{
-				switch (transactionStatus.GetValueOrDefault())
+				switch (status.GetValueOrDefault())
 				{
 				case TransactionStatus.Successful:
 					return "SUCCESSFUL";
@@ -195,10 +194,9 @@ namespace Resto.Front.Api.Solritra
 
 		private string GetStepDescription(TransactionStep? step)
 		{
-			TransactionStep? transactionStep = step;
-			if (transactionStep.HasValue)
+			if (step.HasValue)
 			{
-				switch (transactionStep.GetValueOrDefault())
+				switch (step.GetValueOrDefault())
 				{
 				case TransactionStep.Connecting:
 					return "CONNECTING";

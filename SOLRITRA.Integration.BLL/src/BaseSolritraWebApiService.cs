@@ -114,14 +114,14 @@ namespace SOLRITRA.Integration.BLL
             handler.CookieContainer = cookieContainer;
 
             IHttpResponse loginForm = await HttpBuilder
-                .Create($"{_apiAuthHost}oauth2/authorize?response_type=code&client_id={secret.ClientId}&scope={"solritra/pos:read+solritra/pos:write"}&redirect_uri={_redirectUri}&state={csrf}", handler)
+                .Create($"{_apiAuthHost}oauth2/authorize?response_type=code&client_id={secret.ClientId}&scope=solritra/pos:read+solritra/pos:write&redirect_uri={_redirectUri}&state={csrf}", handler)
                 .SetEnsureSuccessStatusCode()
                 .SetMethod(HttpRequestMethod.GET)
                 .RequestAsync();
 
             // First throws when the auth host did not set an XSRF-TOKEN cookie, which ends the
             // sign-in with an exception.
-            string _csrf = cookieContainer.GetCookies(new Uri(_apiAuthHost))
+            string xsrfToken = cookieContainer.GetCookies(new Uri(_apiAuthHost))
                 .Cast<Cookie>()
                 .First(x => x.Name == "XSRF-TOKEN")
                 .Value;
@@ -134,7 +134,7 @@ namespace SOLRITRA.Integration.BLL
                 .SetMethod(HttpRequestMethod.POST)
                 .SetFormField("username", username)
                 .SetFormField("password", password)
-                .SetFormField("_csrf", _csrf)
+                .SetFormField("_csrf", xsrfToken)
                 .SetFormField("signInSubmitButton", "Sign in")
                 .RequestAsync();
 
@@ -281,7 +281,7 @@ namespace SOLRITRA.Integration.BLL
             // Unlike sign-in, there is no SetEnsureSuccessStatusCode here, so the status is
             // checked by hand below to tell a rejected refresh token apart from other failures.
             IHttpResponse refreshResponse = await HttpBuilder
-                .Create($"{_apiAuthHost}oauth2/token?refresh_token={currentApplicationToken.RefreshToken}&scope={"solritra/pos:read+solritra/pos:write"}&grant_type=refresh_token")
+                .Create($"{_apiAuthHost}oauth2/token?refresh_token={currentApplicationToken.RefreshToken}&scope=solritra/pos:read+solritra/pos:write&grant_type=refresh_token")
                 .SetBasicAuthorization(secret.ClientId, secret.ClientSecret)
                 .SetMethod(HttpRequestMethod.POST)
                 .SetMediaType("application/x-www-form-urlencoded")
@@ -294,13 +294,11 @@ namespace SOLRITRA.Integration.BLL
                 {
                     // The raw response body is kept in Data so callers can inspect why the server
                     // rejected the refresh.
-                    var ex = new RefreshTokenIsInvalidException("Refresh token is invalid") { Data = { ["ResponseData"] = refreshResponse.Data } };
-                    throw ex;
+                    throw new RefreshTokenIsInvalidException("Refresh token is invalid") { Data = { ["ResponseData"] = refreshResponse.Data } };
                 }
                 else
                 {
-                    var ex = new HttpRequestException($"Refresh token request failed with code {refreshResponse.StatusCode}") { Data = { ["ResponseData"] = refreshResponse.Data } };
-                    throw ex;
+                    throw new HttpRequestException($"Refresh token request failed with code {refreshResponse.StatusCode}") { Data = { ["ResponseData"] = refreshResponse.Data } };
                 }
             }
 

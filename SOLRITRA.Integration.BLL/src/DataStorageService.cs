@@ -36,7 +36,7 @@ namespace SOLRITRA.Integration.BLL
                 return DeserializeFromFile<string>(CURRENT_USER_FILE_NAME);
 
             }
-            catch (FileNotFoundException ex)
+            catch (FileNotFoundException)
             {
                 return "";
             }
@@ -56,7 +56,7 @@ namespace SOLRITRA.Integration.BLL
             {
                 return DeserializeFromFile<Guid>(CURRENT_TERMINAL_ID_FILE_NAME);
             }
-            catch (FileNotFoundException ex)
+            catch (FileNotFoundException)
             {
                 return Guid.Empty;
             }
@@ -76,7 +76,7 @@ namespace SOLRITRA.Integration.BLL
 
                 return localData;
             }
-            catch (FileNotFoundException ex)
+            catch (FileNotFoundException)
             {
                 return new AppSecret();
             }
@@ -84,12 +84,12 @@ namespace SOLRITRA.Integration.BLL
 
         public void SaveApplicationSecret(IAppSecret appSecret)
         {
-            var _appSecret = new AppSecret()
+            var protectedSecret = new AppSecret()
             {
                 ClientId = DPAPI.ProtectDataAsBase64(appSecret.ClientId), ClientSecret = DPAPI.ProtectDataAsBase64(appSecret.ClientSecret)
             };
 
-            SerializeToFile(_appSecret, APP_SECRET_KEY_FILE_NAME);
+            SerializeToFile(protectedSecret, APP_SECRET_KEY_FILE_NAME);
         }
 
         /// <summary>
@@ -106,7 +106,7 @@ namespace SOLRITRA.Integration.BLL
 
                 return localData;
             }
-            catch (FileNotFoundException ex)
+            catch (FileNotFoundException)
             {
                 return new AppToken();
             }
@@ -121,7 +121,7 @@ namespace SOLRITRA.Integration.BLL
         {
             // Only the access and refresh tokens are protected; the type and dates are stored in
             // clear so expiry can be checked without decrypting.
-            var _token = new AppToken()
+            var protectedToken = new AppToken()
             {
                 AccessToken = DPAPI.ProtectDataAsBase64(token.AccessToken),
                 RefreshToken = DPAPI.ProtectDataAsBase64(token.RefreshToken),
@@ -131,7 +131,7 @@ namespace SOLRITRA.Integration.BLL
                 DateExpire = token.DateExpire
             };
 
-            SerializeToFile(_token, APP_TOKEN_FILE_NAME);
+            SerializeToFile(protectedToken, APP_TOKEN_FILE_NAME);
         }        
 
         private void SerializeToFile<T>(T obj, string filename)

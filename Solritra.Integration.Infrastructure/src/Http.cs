@@ -200,15 +200,13 @@ namespace Solritra.Integration.Infrastructure
 
             string content = await response.Content.ReadAsStringAsync();
 
-            var result = new HttpResponse
+            return new HttpResponse
             {
                 Data = content,
                 IsSuccessStatusCode = response.IsSuccessStatusCode,
                 StatusCode = (int)response.StatusCode,
                 RequestMessage = response.RequestMessage
             };
-
-            return result;
         }
     }
 
