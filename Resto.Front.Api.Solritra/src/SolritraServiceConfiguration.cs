@@ -40,8 +40,8 @@ namespace Resto.Front.Api.Solritra
             return new ApplicationSettings()
             {
                 Host = Properties.Settings.Default.Host,
-                ApiAuthHost = Resto.Front.Api.Solritra.Properties.Settings.Default.ApiAuthHost,
-                ApiAuthRedirectUri = Resto.Front.Api.Solritra.Properties.Settings.Default.ApiAuthRedirectUri,
+                ApiAuthHost = Properties.Settings.Default.ApiAuthHost,
+                ApiAuthRedirectUri = Properties.Settings.Default.ApiAuthRedirectUri,
                 Currency = Properties.Settings.Default.Currency,
                 PrintTickets = Properties.Settings.Default.PrintTickets,
                 TicketTimeout = Properties.Settings.Default.TicketTimeout
