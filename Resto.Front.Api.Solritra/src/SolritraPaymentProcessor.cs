@@ -341,19 +341,19 @@ namespace Resto.Front.Api.Solritra
 
 			// A null result and a result with no matching payment type both abort the payment with
 			// PaymentActionFailedException after the card transaction has already completed.
-			var donationType = PluginContext.Operations.GetDonationTypesCompatibleWith(order);
+			var donationTypes = PluginContext.Operations.GetDonationTypesCompatibleWith(order);
 
-			if (donationType == null)
+			if (donationTypes == null)
 			{
 				PluginContext.Log.Error("Unable to apply donation to order! Donations not configure!");
 				throw new PaymentActionFailedException("Unable to apply donation to order! Donations not configure!");
 			}
 
-			PluginContext.Log.Info("Compatible donation types: " + string.Join("; ", donationType.Select(s => s.Name)) + "...");
+			PluginContext.Log.Info("Compatible donation types: " + string.Join("; ", donationTypes.Select(s => s.Name)) + "...");
 
 			// The donation type chosen is the first compatible one that accepts the payment type
 			// this card payment used, so the tip is recorded against the same payment type.
-			var donation = donationType.FirstOrDefault(x => x.PaymentTypes.Any(pt => pt.Id == paymentTypeId));
+			var donation = donationTypes.FirstOrDefault(x => x.PaymentTypes.Any(pt => pt.Id == paymentTypeId));
 
 			if (donation == null)
 			{
